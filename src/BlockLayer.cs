@@ -166,6 +166,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
         isOver = false;
         gameOver.addGameOverListener(this);
         leaderBoard.addLeaderBoardListener(this);
+        pau.GetComponent<SettingLayer>().addSettingLayerListener(this);
         // "BEST" was filled from this mode's key in Awake, so both reads give the same number.
         if (PlayerPrefs.GetInt("BEST") == 0)
         {
@@ -953,8 +954,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
         set
         {
             num = value;
-            // The label shows the tweened value plus one.
-            Txtscore.text = (num + 1) + "";
+            Txtscore.text = num + "";
         }
         get { return num; }
     }
@@ -1075,13 +1075,11 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
             }
 
             list.count_block_down = count_block_down;
-            // The score key is flushed here. The map string is set after the Save call, so it is
-            // written by a later Save.
+            // The score and the map are set together and flushed by one Save.
             PlayerPrefs.SetInt("Score_cur_" + Data.id_mode, m_score);
-            PlayerPrefs.Save();
-
             string dataAsJson = JsonUtility.ToJson(list, true);
             PlayerPrefs.SetString("MapData_" + Data.id_mode, dataAsJson);
+            PlayerPrefs.Save();
         }
     }
 
@@ -1125,8 +1123,8 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
             Vector3 pos = new Vector3(local.blocks[i].x, local.blocks[i].y, -2f);
             int id2 = local.blocks[i].id_color;
             int id = 0;
-            // The second argument is a tray slot taken from x: below -1 is 0, above 1 is 2, and
-            // anything else is 1.
+            // The star argument is a tray slot taken from x: below -1 is 0, above 1 is 2, and
+            // anything else is 1. The saved colour goes in as the colour.
             if (pos.x < -1f)
             {
                 id = 0;
@@ -1140,7 +1138,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
                 id = 1;
             }
 
-            create_block(name_prefab, angle, pos, id2, id);
+            create_block(name_prefab, angle, pos, id, id2);
         }
 
         count_block_down = local.count_block_down;
@@ -1467,6 +1465,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
     public void SettingLayer_Play()
     {
         pau.gameObject.SetActive(false);
+        isPause = false;
     }
 
     public void ClickePau()
