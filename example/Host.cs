@@ -117,6 +117,25 @@ public static class Host
         return BlockLayer.instance.blocks.OrderBy(block => block.start_position.x).ToList();
     }
 
+    /// <summary>
+    /// The squares that hint markers stand on.
+    /// </summary>
+    public static HashSet<(int, int)> Hints()
+    {
+        return new HashSet<(int, int)>(Object.FindObjectsOfType<SpriteRenderer>()
+            .Where(marker => marker.name == "suggest_cell")
+            .Select(marker => Data.PositionToMatrix(marker.transform.position))
+            .Select(square => (square.x, square.y)));
+    }
+
+    /// <summary>
+    /// A piece that fits nowhere is drawn dimmed.
+    /// </summary>
+    public static bool Dimmed(BlockNew piece)
+    {
+        return piece.GetComponentsInChildren<SpriteRenderer>(true)[0].color.a < 1;
+    }
+
     static GameObject Shown(string name)
     {
         return GameObject.Find(name) ?? throw new ArgumentException(name + " is not on the screen");
@@ -160,10 +179,7 @@ public static class Host
     {
         BlockLayer layer = BlockLayer.instance;
         Console.WriteLine("score " + layer.Txtscore.text + "   best " + layer.TxtbestScore.text);
-        HashSet<(int, int)> hints = new HashSet<(int, int)>(Object.FindObjectsOfType<SpriteRenderer>()
-            .Where(marker => marker.name == "suggest_cell")
-            .Select(marker => Data.PositionToMatrix(marker.transform.position))
-            .Select(square => (square.x, square.y)));
+        HashSet<(int, int)> hints = Hints();
         Console.WriteLine("   0123456789"[..(Data.col_row + 3)]);
         for (int j = 0; j < Data.col_row; j++)
         {
@@ -183,7 +199,7 @@ public static class Host
             BlockNew piece = tray[p];
             Console.WriteLine("tray " + p + ": Block" + piece.id + " colour " + piece.id_color + " " +
                               string.Concat(piece.matrix.Select(square => "(" + square.x + "," + square.y + ")")) +
-                              (piece.GetComponentsInChildren<SpriteRenderer>(true)[0].color.a < 1 ? " dimmed" : "") +
+                              (Dimmed(piece) ? " dimmed" : "") +
                               (piece.is_boom ? " bomb" : "") + (piece.boom_button.activeSelf ? " [bomb button]" : ""));
         }
 

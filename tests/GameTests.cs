@@ -90,11 +90,6 @@ public class GameTests
         }
     }
 
-    static bool Dimmed(BlockNew piece)
-    {
-        return piece.GetComponentsInChildren<SpriteRenderer>(true)[0].color.a < 1;
-    }
-
     [Fact]
     public void NewGameDealsThreePiecesOnAnEmptyBoardAndShowsTheBest()
     {
@@ -111,7 +106,8 @@ public class GameTests
     {
         Resume(0, Empty, 2, 2);
         Play("drag 0 4 5");
-        Assert.Equal(new[] {54, 55, 64, 65}, Enumerable.Range(0, 100).Where(k => Board()[k] != '.'));
+        string board = Board();
+        Assert.Equal(new[] {54, 55, 64, 65}, Enumerable.Range(0, 100).Where(k => board[k] != '.'));
         Assert.Equal("4", Layer.Txtscore.text);
         Assert.Equal(4, PlayerPrefs.GetInt("Score_cur_3"));
 
@@ -146,11 +142,9 @@ public class GameTests
         // Only (0, 0) and (1, 0) are free: the 3 x 3 is dimmed, and the one spot of the line of two is
         // marked.
         Resume(0, (i, j) => j > 0 || i > 1, 6, 3);
-        Assert.False(Dimmed(Host.Tray()[0]));
-        Assert.True(Dimmed(Host.Tray()[1]));
-        Assert.Equal(new[] {(0, 0), (1, 0)}, UnityEngine.Object.FindObjectsOfType<SpriteRenderer>()
-            .Where(marker => marker.name == "suggest_cell")
-            .Select(marker => Data.PositionToMatrix(marker.transform.position)).Select(p => (p.x, p.y)).OrderBy(p => p));
+        Assert.False(Host.Dimmed(Host.Tray()[0]));
+        Assert.True(Host.Dimmed(Host.Tray()[1]));
+        Assert.Equal(new[] {(0, 0), (1, 0)}, Host.Hints().OrderBy(p => p));
     }
 
     [Fact]
@@ -209,11 +203,13 @@ public class GameTests
         Resume(0, Diagonal, 1, 3, 3);
         Play("drag 0 0 0", "click BlockLayer ShowVideoUnityAds 0");
         Assert.False(Layer.saveMe.activeSelf);
-        Assert.DoesNotContain(Enumerable.Range(0, 100), k => k % 10 < 5 && k / 10 < 5 && Board()[k] != '.');
+        string board = Board();
+        Assert.DoesNotContain(Enumerable.Range(0, 100), k => k % 10 < 5 && k / 10 < 5 && board[k] != '.');
 
         // The 3 x 3 fills the corner; the last one fits nowhere, and no second rescue is offered.
         Play("drag 0 0 0");
-        Assert.Equal(9, Enumerable.Range(0, 100).Count(k => k % 10 < 5 && k / 10 < 5 && Board()[k] != '.'));
+        board = Board();
+        Assert.Equal(9, Enumerable.Range(0, 100).Count(k => k % 10 < 5 && k / 10 < 5 && board[k] != '.'));
         Assert.False(Layer.saveMe.activeSelf);
         Assert.True(Layer.isOver);
     }
@@ -230,7 +226,8 @@ public class GameTests
         Assert.True(Host.Tray()[1].is_boom);
 
         Play("drag 1 0 0");
-        Assert.DoesNotContain(Enumerable.Range(0, 100), k => k % 10 < 3 && k / 10 < 3 && Board()[k] != '.');
+        string board = Board();
+        Assert.DoesNotContain(Enumerable.Range(0, 100), k => k % 10 < 3 && k / 10 < 3 && board[k] != '.');
         Assert.Equal("9", Layer.Txtscore.text);
     }
 
