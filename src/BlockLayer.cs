@@ -295,20 +295,30 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
         }
 
         // In mode 2, every 7th counted placement puts a bomb with count 9 on a random filled cell
-        // that has no bomb. The loop needs at least one such cell, or it never ends.
+        // that has no bomb. When there is no such cell, that bomb is skipped.
         if (Data.id_mode == 2 && count_block_down == 7)
         {
             int _ix = 0;
             int _iy = 0;
-            do
+            bool has_cell = false;
+            foreach (Cell cell in cells)
             {
-                _ix = Random.Range(0, Data.col_row);
-                _iy = Random.Range(0, Data.col_row);
-            } while (cells[_ix, _iy].is_bomb || !cells[_ix, _iy].gameObject.activeSelf);
+                has_cell |= !cell.is_bomb && cell.gameObject.activeSelf;
+            }
 
-            bombControllers.Add(cells[_ix, _iy].set_boom(9));
-            // Saved at once, so the new bomb survives a restart.
-            SaveMap();
+            if (has_cell)
+            {
+                do
+                {
+                    _ix = Random.Range(0, Data.col_row);
+                    _iy = Random.Range(0, Data.col_row);
+                } while (cells[_ix, _iy].is_bomb || !cells[_ix, _iy].gameObject.activeSelf);
+
+                bombControllers.Add(cells[_ix, _iy].set_boom(9));
+                // Saved at once, so the new bomb survives a restart.
+                SaveMap();
+            }
+
             count_block_down = 0;
         }
 
@@ -329,7 +339,9 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
         if (is_enable)
         {
             // The radar turns once every 3.5 seconds forever. After each turn it is hidden when
-            // the roll is above 50 (49 of the 100 values 0 to 99) and shown otherwise.
+            // the roll is above 50 (49 of the 100 values 0 to 99) and shown otherwise. A loop
+            // started by an earlier charge is killed first.
+            rada.DOKill();
             rada.DORotate(new Vector3(0, 0, -360), 3.5f, RotateMode.FastBeyond360).SetEase(Ease.Linear)
                 .SetLoops(-1).OnStepComplete(() =>
                 {
@@ -1625,7 +1637,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
         }
         else
         {
-            circleSaveMe.transform.DOKill();
+            circleSaveMe.DOKill();
             circleSaveMe.fillAmount = 0;
         }
     }
