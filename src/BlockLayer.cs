@@ -181,14 +181,11 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
         blocks = new List<BlockNew>();
         // Cells, shadows and effects are three parallel col_row by col_row grids that share
         // MatrixToPosition, so an index means the same square in each.
-        cells = new Cell[Data.col_row, Data.col_row];
         cells = create_cells(Data.col_row, transform, 0);
 
-        shadows = new SpriteRenderer[Data.col_row, Data.col_row];
         // Shadows sit at z -0.2 and effects at z -0.3, in front of the cells at z 0.
         shadows = create_objects(Data.col_row, shadow.transform, true, -0.2f);
 
-        effects = new SpriteRenderer[Data.col_row, Data.col_row];
         effects = create_objects(Data.col_row, effect_objs.transform, false, -0.3f);
         bombControllers = new List<BombController>();
         rotate_load.positionCount = 51;
@@ -399,7 +396,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
         float y;
 
         float angle = 20f;
-        for (int i = 0; i < (50 + 1); i++)
+        for (int i = 0; i < rotate_load.positionCount; i++)
         {
             x = Mathf.Sin(Mathf.Deg2Rad * angle) * 0.4f;
             y = Mathf.Cos(Mathf.Deg2Rad * angle) * 0.4f;
@@ -429,7 +426,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
         txt_count_rotation.setText(Data.count_rotation.ToString());
         txt_count_rotation.Build();
         
-        SetViewCountRotate(Data.count_rotation > 0 ? true : false);
+        SetViewCountRotate(Data.count_rotation > 0);
     }
 
     /// <summary>
@@ -444,7 +441,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
             for (int j = 0; j < row_col; j++)
             {
                 Vector3 _pos = Data.MatrixToPosition(i, j, z);
-                GameObject element = (GameObject) Instantiate(cellPrefab);
+                GameObject element = Instantiate(cellPrefab);
                 element.transform.parent = parent;
                 element.transform.position = _pos;
                 cells[i, j] = element.GetComponent<Cell>();
@@ -463,7 +460,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
             for (int j = 0; j < row_col; j++)
             {
                 Vector3 _pos = Data.MatrixToPosition(i, j, z);
-                GameObject element = (GameObject) Instantiate(cellPrefab);
+                GameObject element = Instantiate(cellPrefab);
                 element.transform.parent = parent;
                 element.transform.position = _pos;
                 defaults[i, j] = element.GetComponent<SpriteRenderer>();
@@ -501,7 +498,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
     public void SpawnBlocks()
     {
         count_block = 3;
-        float[] _pRTop = new float[3];
+        float[] _pRTop;
         if (Data.id_mode == 0)
         {
             _pRTop = new float[] {-0.85f, 0.96f, 2.68f};
@@ -778,7 +775,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
                             block.transform.localEulerAngles = new Vector3(0, 0, angle);
                             block.transform.localScale = new Vector3(Data.scale_bottom, Data.scale_bottom,
                                 Data.scale_bottom);
-                            block.gameObject.SetActive(false);
+                            block.SetActive(false);
                             BlockNew blockNew = block.GetComponent<BlockNew>();
                             List<List<BPoint>> bPoints = CheckEnableUnique(blockNew);
                             if (bPoints.Count == 1)
@@ -889,7 +886,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
         GameObject block = ObjectPool.instance.GetObjectForType(name_block, false);
         block.transform.localEulerAngles = new Vector3(0, 0, angle);
         block.transform.localScale = new Vector3(Data.scale_bottom, Data.scale_bottom, Data.scale_bottom);
-        block.gameObject.SetActive(false);
+        block.SetActive(false);
         BlockNew blockNew = block.GetComponent<BlockNew>();
         blockNew.set_matrix();
         ObjectPool.instance.PoolObject(block, 0);
@@ -998,8 +995,6 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
     /// </summary>
     public void Block_Up(int color_id)
     {
-        Vector3 po = Vector3.zero;
-        po /= listpointsShadow.Count;
         AddScore(listpointsShadow.Count);
         for (int i = 0; i < listpointsShadow.Count; i++)
         {
@@ -1264,7 +1259,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
 
     void Efect(int i, Vector3 po)
     {
-        GameObject _t = Instantiate(efect[i]) as GameObject;
+        GameObject _t = Instantiate(efect[i]);
         _t.transform.position = new Vector3(po.x, po.y + 0.6f, po.z);
         _t.transform.DOScale(0.8f, 0.5f).SetEase(Ease.OutBounce).SetDelay(0.2f);
 
@@ -1278,7 +1273,6 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
     void EatCells(Vector3 po, int id_color)
     {
         int d = 0;
-        Vector3 cenSquare = Vector3.zero;
         for (int i = 0; i < Data.col_row; i++)
         {
             for (int j = 0; j < Data.col_row; j++)
@@ -1287,12 +1281,10 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
                 {
                     d++;
                     cells[i, j].Eat(id_color, i, j);
-                    cenSquare += cells[i, j].gameObject.transform.position;
                 }
             }
         }
 
-        cenSquare /= d;
         if (po.x < -3)
         {
             po = new Vector3(po.x + 0.5f, po.y, -2);
@@ -1359,11 +1351,11 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
 
     private void EFTXT(Vector2 a, int b)
     {
-        LabelGui new_labelGui = Instantiate(textGUIPrefabs) as LabelGui;
+        LabelGui new_labelGui = Instantiate(textGUIPrefabs);
         // The popup uses the font at index idCl, so idCl must be a valid index in both myFont and
         // myXMLFont.
-        new_labelGui.GetComponent<LabelGui>().textureFont = this.myFont[idCl];
-        new_labelGui.GetComponent<LabelGui>().textAsset = this.myXMLFont[idCl];
+        new_labelGui.textureFont = this.myFont[idCl];
+        new_labelGui.textAsset = this.myXMLFont[idCl];
         new_labelGui.setText(addScore.ToString());
         new_labelGui.Build();
         new_labelGui.transform.position = new Vector3(a.x, a.y - 0.15f, -2f);
@@ -1376,14 +1368,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
 
     public bool Block_CheckHasCell(int imatrix, int jmatrix)
     {
-        if (cells[imatrix, jmatrix].gameObject.activeSelf)
-        {
-            return true;
-        }
-        else
-        {
-            return false;
-        }
+        return cells[imatrix, jmatrix].gameObject.activeSelf;
     }
 
     #endregion
@@ -1476,7 +1461,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
 
     public void SettingLayer_Play()
     {
-        pau.gameObject.SetActive(false);
+        pau.SetActive(false);
         isPause = false;
     }
 

@@ -134,11 +134,6 @@ namespace UnityEngine
 
         public Transform transform { get; }
 
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
         public bool activeSelf
         {
             get { return active; }
