@@ -93,7 +93,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
     public int type_video;
     public float deltaTime;
     bool is_haved_video_change;
-    bool allow_have_id_seven;
+    bool allow_have_id_three;
     bool is_saved_me;
     public Image circleSaveMe;
     public Transform guid_hand;
@@ -197,7 +197,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
         is_haved_video_change = false;
         // A delta of 0 only refreshes the rotation counter and its view.
         SetCountRotate(0);
-        allow_have_id_seven = false;
+        allow_have_id_three = false;
         is_saved_me = false;
         if (Data.help_star == 1)
         {
@@ -498,28 +498,28 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
     public void SpawnBlocks()
     {
         count_block = 3;
-        float[] _pRTop;
+        float[] _pos_x;
         if (Data.id_mode == 0)
         {
-            _pRTop = new float[] {-0.85f, 0.96f, 2.68f};
+            _pos_x = new float[] {-0.85f, 0.96f, 2.68f};
         }
         else
         {
-            _pRTop = new float[] {-2.10f, 0.05f, 2.15f};
+            _pos_x = new float[] {-2.10f, 0.05f, 2.15f};
         }
 
-        float[] _pRBottom = new float[3] {-3.8f, -3.8f, -3.8f};
+        float[] _pos_y = new float[3] {-3.8f, -3.8f, -3.8f};
 
         float[] z_angle = new float[4] {0f, 90f, 180f, 270f};
-        bool is_have_7 = false;
+        bool is_have_3 = false;
         // This flag flips on every deal. On a deal where it ends up false, id 3 is rejected, so id
         // 3 can appear at most once and only on every other deal, unless a draw sets the flag
         // again.
-        allow_have_id_seven = !allow_have_id_seven;
+        allow_have_id_three = !allow_have_id_three;
         for (int i = 0; i < count_block; i++)
         {
             int id = 0;
-            if (allow_have_id_seven)
+            if (allow_have_id_three)
             {
                 do
                 {
@@ -537,7 +537,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
                     {
                         id = Random.Range(0, 11);
                     }
-                } while (id == 3 && is_have_7);
+                } while (id == 3 && is_have_3);
             }
             else
             {
@@ -555,13 +555,13 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
                     {
                         id = Random.Range(0, 11);
                     }
-                } while (id == 3 && !allow_have_id_seven);
+                } while (id == 3 && !allow_have_id_three);
             }
 
             if (id == 3)
             {
-                is_have_7 = true;
-                allow_have_id_seven = true;
+                is_have_3 = true;
+                allow_have_id_three = true;
             }
 
             string name_prefab = "Block" + id;
@@ -574,11 +574,11 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
 
             // The x value comes from the slot position for the mode, and y is always the tray row
             // at -3.8.
-            Vector3 pos = new Vector3(_pRTop[i], _pRBottom[i], -2f);
+            Vector3 pos = new Vector3(_pos_x[i], _pos_y[i], -2f);
             // The color is drawn from every sprite except the last index.
-            int id2 = Random.Range(0, blockSprites.Length - 1);
+            int id_color = Random.Range(0, blockSprites.Length - 1);
 
-            create_block(name_prefab, angle, pos, -1, id2);
+            create_block(name_prefab, angle, pos, -1, id_color);
         }
     }
 
@@ -653,8 +653,8 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
             }
             else
             {
-                bool b_ren = CheckEnablePlayBlock(blocks[i]);
-                if (b_ren)
+                bool is_enable = CheckEnablePlayBlock(blocks[i]);
+                if (is_enable)
                 {
                     count++;
                     index_blocks_enable = i;
@@ -676,7 +676,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
                     }
                 }
 
-                blocks[i].set_color_enable_add(b_ren);
+                blocks[i].set_color_enable_add(is_enable);
             }
         }
 
@@ -719,24 +719,24 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
                 // turns fits. index_blocks_enable ends on the last such piece.
                 if (Data.count_rotation > 0)
                 {
-                    int c_roa = 0;
+                    int count_enable_rotation = 0;
                     for (int i = 0; i < blocks.Count; i++)
                     {
                         string name_block = blocks[i].name;
-                        int c_r1 = SetCountRotation(blocks[i]);
-                        for (int j = 0; j < c_r1; j++)
+                        int count_steps = GetCountRotation(blocks[i]);
+                        for (int j = 0; j < count_steps; j++)
                         {
-                            bool b1 = CheckEnableAddMatrixBlockRotation(j, name_block);
-                            if (b1)
+                            bool is_enable = CheckEnableAddMatrixBlockRotation(j, name_block);
+                            if (is_enable)
                             {
-                                c_roa++;
+                                count_enable_rotation++;
                                 index_blocks_enable = i; // chi enable khi xoay
                                 break;
                             }
                         }
                     }
 
-                    if (c_roa <= 0)
+                    if (count_enable_rotation <= 0)
                     {
                         // The rescue offer is made at most once per game and only while a rewarded
                         // ad is loaded; otherwise the game ends.
@@ -749,28 +749,28 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
                             GameOver(is_start);
                         }
                     }
-                    else if (c_roa == 1)
+                    else if (count_enable_rotation == 1)
                     {
-                        int c_r = SetCountRotation(blocks[index_blocks_enable]);
+                        int count_steps = GetCountRotation(blocks[index_blocks_enable]);
                         string name_block = blocks[index_blocks_enable].name;
 
-                        int ccloser = 0;
-                        int stepsClose = 0;
-                        for (int i = 0; i < c_r; i++)
+                        int count_enable_steps = 0;
+                        int step_enable = 0;
+                        for (int i = 0; i < count_steps; i++)
                         {
-                            bool b1 = CheckEnableAddMatrixBlockRotation(i, name_block);
-                            if (b1)
+                            bool is_enable = CheckEnableAddMatrixBlockRotation(i, name_block);
+                            if (is_enable)
                             {
-                                ccloser++;
-                                stepsClose = i;
+                                count_enable_steps++;
+                                step_enable = i;
                             }
                         }
 
                         // The hint is shown only when exactly one turn of that one piece fits,
                         // using a pooled probe copy at that angle.
-                        if (ccloser == 1)
+                        if (count_enable_steps == 1)
                         {
-                            float angle = stepsClose * 90;
+                            float angle = step_enable * 90;
                             GameObject block = ObjectPool.instance.GetObjectForType(name_block, false);
                             block.transform.localEulerAngles = new Vector3(0, 0, angle);
                             block.transform.localScale = new Vector3(Data.scale_bottom, Data.scale_bottom,
@@ -846,7 +846,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
     /// Gives the number of quarter turns to test for each piece id. Ids 1 to 3 return 0, so they
     /// are never tested rotated, and ids 6 to 8 test two turns. Unlisted ids test 4.
     /// </summary>
-    int SetCountRotation(BlockNew blockNew)
+    int GetCountRotation(BlockNew blockNew)
     {
         switch (blockNew.id)
         {
@@ -987,7 +987,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
     }
 
     bool checkBest;
-    int numbpo;
+    int count_eat_points;
 
     /// <summary>
     /// Called when a piece is dropped. It scores 1 point per placed cell, then gets the lines to
@@ -1018,22 +1018,22 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
             }
         }
 
-        Vector3 centroi = Vector3.zero;
-        numbpo = 0;
+        Vector3 centroid = Vector3.zero;
+        count_eat_points = 0;
         for (int i = 0; i < listpointsShadow.Count; i++)
         {
             BPoint p = listpointsShadow[i];
             if (cells[p.x, p.y].CanEat)
             {
-                numbpo++;
-                centroi += cells[p.x, p.y].gameObject.transform.position;
+                count_eat_points++;
+                centroid += cells[p.x, p.y].gameObject.transform.position;
             }
         }
 
-        // When nothing clears, numbpo is 0 and the float division gives NaN. EatCells uses po only
-        // when d is above 0.
-        centroi /= numbpo;
-        EatCells(centroi, color_id);
+        // When nothing clears, count_eat_points is 0 and the float division gives NaN. EatCells uses
+        // po only when d is above 0.
+        centroid /= count_eat_points;
+        EatCells(centroid, color_id);
     }
 
     public void SaveMap()
@@ -1128,7 +1128,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
             string name_prefab = "Block" + local.blocks[i].id;
             float angle = local.blocks[i].z;
             Vector3 pos = new Vector3(local.blocks[i].x, local.blocks[i].y, -2f);
-            int id2 = local.blocks[i].id_color;
+            int id_color = local.blocks[i].id_color;
             int id = 0;
             // The star argument is a tray slot taken from x: below -1 is 0, above 1 is 2, and
             // anything else is 1. The saved colour goes in as the colour.
@@ -1145,7 +1145,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
                 id = 1;
             }
 
-            create_block(name_prefab, angle, pos, id, id2);
+            create_block(name_prefab, angle, pos, id, id_color);
         }
 
         count_block_down = local.count_block_down;
@@ -1344,12 +1344,12 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
                 la.GetComponent<Spine.Unity.SkeletonAnimation>().timeScale = 1;
             }
 
-            EFTXT(po, _id);
+            EfectText(po, _id);
             AddScore(addScore);
         }
     }
 
-    private void EFTXT(Vector2 a, int b)
+    private void EfectText(Vector2 po, int id)
     {
         LabelGui new_labelGui = Instantiate(textGUIPrefabs);
         // The popup uses the font at index idCl, so idCl must be a valid index in both myFont and
@@ -1358,7 +1358,7 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
         new_labelGui.textAsset = this.myXMLFont[idCl];
         new_labelGui.setText(addScore.ToString());
         new_labelGui.Build();
-        new_labelGui.transform.position = new Vector3(a.x, a.y - 0.15f, -2f);
+        new_labelGui.transform.position = new Vector3(po.x, po.y - 0.15f, -2f);
         Destroy(new_labelGui.gameObject, 1f);
 
         new_labelGui.transform.DOScale(0.75f, 0.5f).SetEase(Ease.OutBounce).SetDelay(0.2f);
@@ -1737,8 +1737,8 @@ public class BlockLayer : MonoBehaviour, SettingLayer.ISettingLayerListener,
             float angle = levelData.blocks[i].z;
             int child_id = levelData.blocks[i].id_child_star;
             Vector3 pos = new Vector3(levelData.blocks[i].x, levelData.blocks[i].y, -2f);
-            int id2 = levelData.blocks[i].id_color;
-            create_block(name_prefab, angle, pos, child_id, id2);
+            int id_color = levelData.blocks[i].id_color;
+            create_block(name_prefab, angle, pos, child_id, id_color);
         }
     }
 
